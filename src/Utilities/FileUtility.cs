@@ -1,0 +1,51 @@
+using System.IO;
+using System.Text;
+
+namespace CreateSource.Utilities
+{
+    /// <summary>
+    /// File helpers that act on the shared KM_TWAIN folder.
+    /// </summary>
+    class FileUtility
+    {
+        public static bool CheckconfigServiceExistence()
+        {
+            return File.Exists(PathUtility.ConfigurationFilePath);
+        }
+        public static bool CheckDirectoryExistence()
+        {
+            return Directory.Exists(PathUtility.SubDirectoryPath);
+        }
+        public static bool CreateBrandDirectory()
+        {
+            Directory.CreateDirectory(PathUtility.SubDirectoryPath);
+            return true;
+        }
+        /// <summary>
+        /// Rewrites file x in place without a leading byte order mark, staging the text in test.ini
+        /// inside the shared folder. Always returns false.
+        /// </summary>
+        public static bool RemoveBOM(string x)
+        {
+            string output;
+            using (StreamReader streamReader = new StreamReader(x, Encoding.UTF8))
+            {
+                output = streamReader.ReadToEnd();
+            }
+            // The reader is opened with UTF-8, so a BOM at the start of the file appears as the
+            // first character.
+            if (output.Length > 0 && output[0] == '\uFEFF')
+                output = output.Substring(1);
+
+            string path = PathUtility.SubDirectoryPath + "test.ini";
+            System.IO.File.WriteAllText(path, output);
+
+            // The original is deleted first because File.Move fails when the target already
+            // exists.
+            System.IO.File.Delete(x);
+            System.IO.File.Move(path, x);
+
+            return false;
+        }
+    }
+}
