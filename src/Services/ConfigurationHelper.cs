@@ -150,9 +150,8 @@ namespace CreateSource.Services
         {
             if (_datFile != null)
             {
-                // Runs from 1 to Number - 1, so the entry "Machine<Number>" is never compared.
                 // Throws if Number is missing or not an integer.
-                for (int i = 1; i < int.Parse(_datFile["MachineList"]["Number"]) ; ++i)
+                for (int i = 1; i <= int.Parse(_datFile["MachineList"]["Number"]) ; ++i)
                 {
                     if (x == _datFile["Machine" + i]["MachineName"])
                     {
@@ -242,7 +241,7 @@ namespace CreateSource.Services
         {
             if (_datFile != null)
             {
-                for (int i = 1; i < int.Parse(_datFile["MachineList"]["Number"]); ++i)
+                for (int i = 1; i <= int.Parse(_datFile["MachineList"]["Number"]); ++i)
                 {
                     if (x == _datFile["Machine" + i]["MachineName"])
                     {
@@ -250,8 +249,7 @@ namespace CreateSource.Services
                     }
                 }
             }
-            // Reached when the model is not in the list, including the last entry that the loop
-            // skips.
+            // Reached when the model is not in the list.
             throw new ArgumentOutOfRangeException();
         }
         /// <summary>

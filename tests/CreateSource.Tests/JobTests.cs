@@ -103,6 +103,15 @@ namespace CreateSource.Tests
         }
 
         [Fact]
+        public void UsbRegistrationFindsTheListsLastEntry()
+        {
+            CopyModelList();
+
+            Assert.Equal("Scanner Name: Y200 (USB) Scanner Model: Y200 (USB)\nScanner USB Created\n", Run("Y200"));
+            Assert.Equal("2", Read(PathUtility.ConfigurationFilePath)["Setting"]["Type"]);
+        }
+
+        [Fact]
         public void NetworkRegistrationRenamesAnotherAddressAndDefaultsADuplicate()
         {
             CopyModelList();
