@@ -283,9 +283,11 @@ namespace CreateSource.Services
                         else
                         {
                             // Trims back to the base name, then adds a counter. Example: "X100"
-                            // with count 1 becomes "X100(1)".
+                            // with count 1 becomes "X100(1)". The new name is checked again from
+                            // the first entry.
                             tempString = tempString.Substring(0, Name.Length);
                             tempString = tempString + "(" + (count).ToString() + ")";
+                            i = 0;
                         }
                         count++;
                     }

@@ -133,6 +133,19 @@ namespace CreateSource.Tests
         }
 
         [Fact]
+        public void NetworkRenameIsCheckedAgainstEarlierEntries()
+        {
+            CopyModelList();
+            Directory.CreateDirectory(Path.Combine(_directory, PathUtility.SubDirectoryPath));
+            File.WriteAllText(Path.Combine(_directory, PathUtility.ConfigurationFilePath), "[Setting]\nRegNum = 2\n[Scanner1]\nName = " + Encoded("X100(1)") + "\nDefFile = KM_TWAIN1.ini\n[Scanner2]\nName = " + Encoded("X100") + "\nDefFile = KM_TWAIN2.ini\n");
+            for (int i = 1; i <= 2; ++i)
+                File.WriteAllText(Path.Combine(_directory, PathUtility.SubDirectoryPath + "KM_TWAIN" + i + ".ini"), "[Contents]\nScannerAddress = 127.0.0." + (i + 1) + "\n");
+
+            Assert.Equal("Scanner Name: X100(2) Scanner Model: X100 Scanner Address: 127.0.0.4\nScanner Network Created\n", Run("X100", "127.0.0.4"));
+            Assert.Equal(Encoded("X100(2)"), Read(PathUtility.ConfigurationFilePath)["Scanner3"]["Name"]);
+        }
+
+        [Fact]
         public void UnsupportedModelsAndTooManyArgumentsAreRejectedAndJapaneseModelsTrimmed()
         {
             CopyModelList();
