@@ -136,7 +136,6 @@ namespace CreateSource.Tests
         public void NetworkRenameIsCheckedAgainstEarlierEntries()
         {
             CopyModelList();
-            Directory.CreateDirectory(Path.Combine(_directory, PathUtility.SubDirectoryPath));
             File.WriteAllText(Path.Combine(_directory, PathUtility.ConfigurationFilePath), "[Setting]\nRegNum = 2\n[Scanner1]\nName = " + Encoded("X100(1)") + "\nDefFile = KM_TWAIN1.ini\n[Scanner2]\nName = " + Encoded("X100") + "\nDefFile = KM_TWAIN2.ini\n");
             for (int i = 1; i <= 2; ++i)
                 File.WriteAllText(Path.Combine(_directory, PathUtility.SubDirectoryPath + "KM_TWAIN" + i + ".ini"), "[Contents]\nScannerAddress = 127.0.0." + (i + 1) + "\n");
