@@ -146,14 +146,14 @@ namespace CreateSource.Services
             }
             return true;
         }
-        public bool CheckIfSupported(string x)
+        public bool CheckIfSupported(string model)
         {
             if (_datFile != null)
             {
                 // Throws if Number is missing or not an integer.
                 for (int i = 1; i <= int.Parse(_datFile["MachineList"]["Number"]) ; ++i)
                 {
-                    if (x == _datFile["Machine" + i]["MachineName"])
+                    if (model == _datFile["Machine" + i]["MachineName"])
                     {
                         return true;
                     }
@@ -237,13 +237,13 @@ namespace CreateSource.Services
             }
             return true;
         }
-        public string RetrieveScannerType(string x)
+        public string RetrieveScannerType(string model)
         {
             if (_datFile != null)
             {
                 for (int i = 1; i <= int.Parse(_datFile["MachineList"]["Number"]); ++i)
                 {
-                    if (x == _datFile["Machine" + i]["MachineName"])
+                    if (model == _datFile["Machine" + i]["MachineName"])
                     {
                         return _datFile["Machine" + i]["Type"];
                     }

@@ -22,13 +22,13 @@ namespace CreateSource.Utilities
             return true;
         }
         /// <summary>
-        /// Rewrites file x in place without a leading byte order mark, staging the text in test.ini
+        /// Rewrites filePath in place without a leading byte order mark, staging the text in test.ini
         /// inside the shared folder. Always returns false.
         /// </summary>
-        public static bool RemoveBOM(string x)
+        public static bool RemoveBOM(string filePath)
         {
             string output;
-            using (StreamReader streamReader = new StreamReader(x, Encoding.UTF8))
+            using (StreamReader streamReader = new StreamReader(filePath, Encoding.UTF8))
             {
                 output = streamReader.ReadToEnd();
             }
@@ -42,8 +42,8 @@ namespace CreateSource.Utilities
 
             // The original is deleted first because File.Move fails when the target already
             // exists.
-            System.IO.File.Delete(x);
-            System.IO.File.Move(path, x);
+            System.IO.File.Delete(filePath);
+            System.IO.File.Move(path, filePath);
 
             return false;
         }
