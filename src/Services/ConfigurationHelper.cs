@@ -122,12 +122,12 @@ namespace CreateSource.Services
         private bool PreCheck()
         {
             PreCheckDirectory();
-            PreCheckconfigService();
+            PreCheckConfigurationFile();
             return true;
         }
-        private bool PreCheckconfigService()
+        private bool PreCheckConfigurationFile()
         {
-            if (FileUtility.CheckconfigServiceExistence())
+            if (FileUtility.CheckConfigurationFileExistence())
             {
                 _data = _parser.ReadFile(PathUtility.ConfigurationFilePath); // Proceed to configure
             }

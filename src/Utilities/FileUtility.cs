@@ -8,7 +8,7 @@ namespace CreateSource.Utilities
     /// </summary>
     class FileUtility
     {
-        public static bool CheckconfigServiceExistence()
+        public static bool CheckConfigurationFileExistence()
         {
             return File.Exists(PathUtility.ConfigurationFilePath);
         }
