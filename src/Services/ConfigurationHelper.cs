@@ -286,7 +286,7 @@ namespace CreateSource.Services
                             // with count 1 becomes "X100(1)". The new name is checked again from
                             // the first entry.
                             tempString = tempString.Substring(0, Name.Length);
-                            tempString = tempString + "(" + (count).ToString() + ")";
+                            tempString = tempString + "(" + count.ToString() + ")";
                             i = 0;
                         }
                         count++;

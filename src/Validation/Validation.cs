@@ -11,7 +11,7 @@ namespace CreateSource.Validation
         public static bool ValidateArgsLength(string[] args)
         {
             // True only for one or two arguments.
-            return (args.Length > 2 || args.Length == 0) == false ? true : false;
+            return (args.Length > 2 || args.Length == 0) == false;
         }
     }
 }
